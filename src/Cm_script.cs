@@ -225,19 +225,19 @@ namespace CMScript
                     Directory.CreateDirectory(@"Plugins");
                     Console.Write("#");
                 }
-                if (File.Exists(@"Plugins\wget.exe") && File.Exists(@"Plugins\unrar.exe"))
+                if (File.Exists(@"Plugins/wget.exe") && File.Exists(@"Plugins/unrar.exe"))
                     Console.Write("#");
                 else
                 {
-                    File.Copy(@"wget.exe", @"Plugins\wget.exe");
-                    File.Copy(@"unrar.exe", @"Plugins\unrar.exe");
+                    File.Copy(@"wget.exe", @"Plugins/wget.exe");
+                    File.Copy(@"unrar.exe", @"Plugins/unrar.exe");
                     Console.Write("#");
                 }
-                if (File.Exists(@"Basics.cms"))
+                if (File.Exists(@"Plugins/Basics.cms"))
                     Console.Write("#]");
                 else
                 {
-                    StreamWriter SW = new StreamWriter(@"Plugins\Basics.cms");
+                    StreamWriter SW = new StreamWriter(@"Plugins/Basics.cms");
                     SW.Write("4\nEnv.Echo()\nCorrect Install\nEnv.Echo()\nThis file isnt a plugin");
                     SW.Close();
                     Console.Write("#]");
