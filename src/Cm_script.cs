@@ -229,8 +229,8 @@ namespace CMScript
                     Console.Write("#");
                 else
                 {
-                    File.Copy(@"wget.exe", @"Plugins/wget.exe");
-                    File.Copy(@"unrar.exe", @"Plugins/unrar.exe");
+                    File.Copy(@"wget.exe", @"Plugins/wget.exe", true);
+                    File.Copy(@"unrar.exe", @"Plugins/unrar.exe", true);
                     Console.Write("#");
                 }
                 if (File.Exists(@"Plugins/Basics.cms"))
@@ -267,6 +267,7 @@ namespace CMScript
                 Input = Console.ReadLine();
                 switch (Input)
                 {
+                    case null:
                     case "Env.Exit()":
                         Console.ForegroundColor = ConsoleColor.Gray;
                         Environment.Exit(0);

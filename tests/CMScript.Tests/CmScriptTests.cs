@@ -11,12 +11,12 @@ namespace CMScript.Tests
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "CMScript.dll"))
             { WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true };
             using var program = Process.Start(start)!;
-            foreach (var line in lines.Append("Env.Exit()"))
+            foreach (var line in lines)
                 program.StandardInput.WriteLine(line);
             program.StandardInput.Close();
-            var output = program.StandardOutput.ReadToEnd();
-            program.WaitForExit();
-            return (output, program.ExitCode);
+            var output = program.StandardOutput.ReadToEndAsync();
+            if (!program.WaitForExit(15000)) program.Kill();
+            return (output.Result, program.HasExited ? program.ExitCode : -1);
         }
 
         static string NewFolder() => Directory.CreateTempSubdirectory("cms").FullName;
@@ -35,23 +35,26 @@ namespace CMScript.Tests
         }
 
         [Fact]
-        public void Prompt_ReportsUnknownCommand_GoesOn_AndExits()
+        public void Prompt_ReportsUnknownCommand_GoesOn_AndExits_OnExitOrEndOfInput()
         {
-            var (output, code) = Run(NewFolder(), "Env.Nope()");
-            Assert.Equal("usr/@:Error of Syntax/CM Script\nusr/@:", output);
-            Assert.Equal(0, code);
+            foreach (var lines in new[] { new[] { "Env.Nope()", "Env.Exit()", "Env.Help()" }, new[] { "Env.Nope()" } })
+            {
+                var (output, code) = Run(NewFolder(), lines);
+                Assert.Equal("usr/@:Error of Syntax/CM Script\nusr/@:", output);
+                Assert.Equal(0, code);
+            }
         }
 
         [Fact]
         public void Echo_WritesTheTypedText()
         {
-            Assert.Contains("Write here: hello world\n", Run(NewFolder(), "Env.Echo()", "hello world").Output);
+            Assert.Contains("Write here: hello world\n", Run(NewFolder(), "Env.Echo()", "hello world", "Env.Exit()").Output);
         }
 
         [Fact]
         public void Help_ListsEnvAndCmsCommands()
         {
-            var output = Run(NewFolder(), "Env.Help()").Output;
+            var output = Run(NewFolder(), "Env.Help()", "Env.Exit()").Output;
             Assert.Contains("Commands Env() : Echo , Exit , Clear , Run , RunExt , Sleep", output);
             Assert.Contains("Commands Cms() : Install", output);
         }
@@ -59,7 +62,7 @@ namespace CMScript.Tests
         [Fact]
         public void Sleep_AcceptsMilliseconds_RejectsText()
         {
-            var output = Run(NewFolder(), "Env.Sleep()", "20", "Env.Sleep()", "abc").Output;
+            var output = Run(NewFolder(), "Env.Sleep()", "20", "Env.Sleep()", "abc", "Env.Exit()").Output;
             Assert.Equal("usr/@:Time of sleep: usr/@:Time of sleep: Error of Syntax/CM Script\nusr/@:", output);
         }
 
@@ -68,7 +71,7 @@ namespace CMScript.Tests
         {
             var dir = NewFolder();
             WriteMarker(dir);
-            var output = Run(dir, "Env.RunExt()", "mark.sh", "Env.RunExt()", "missing.sh").Output;
+            var output = Run(dir, "Env.RunExt()", "mark.sh", "Env.RunExt()", "missing.sh", "Env.Exit()").Output;
             Assert.True(Ran(dir));
             Assert.Single(output.Split("Error of Syntax/CM Script")[1..]);
         }
@@ -80,7 +83,7 @@ namespace CMScript.Tests
             WriteMarker(dir);
             File.WriteAllText(Path.Combine(dir, "job.cms"),
                 "10\nEnv.Echo()\nhi there\nEnv.Br()\nEnv.Sleep()\n20\nEnv.Nope()\nEnv.AutoRunExt()\nmark.sh\nEnv.Echo()\nend\n");
-            var output = Run(dir, "Env.Run()", "job", "Env.Run()", "none").Output;
+            var output = Run(dir, "Env.Run()", "job", "Env.Run()", "none", "Env.Exit()").Output;
             Assert.Contains("(.cms): hi there\n\nError of Syntax/CM Script\nend\nusr/@:", output);
             Assert.EndsWith("(.cms): Error of Syntax/CM Script\nusr/@:", output);
             Assert.True(Ran(dir));
@@ -92,13 +95,17 @@ namespace CMScript.Tests
             var dir = NewFolder();
             File.WriteAllText(Path.Combine(dir, "wget.exe"), "wget");
             File.WriteAllText(Path.Combine(dir, "unrar.exe"), "unrar");
-            var output = Run(dir, "Cms.Install()", "Env.Run()", "Plugins/Basics").Output;
+            var output = Run(dir, "Cms.Install()", "Env.Run()", "Plugins/Basics", "Env.Exit()").Output;
             Assert.Contains("Checking Data [###] Done \n", output);
             foreach (var name in new[] { "wget.exe", "unrar.exe", "Basics.cms" })
                 Assert.True(File.Exists(Path.Combine(dir, "Plugins", name)), name);
             Assert.Contains("Correct Install\nThis file isnt a plugin\n", output);
 
-            Assert.Contains("Unknown Error/CM Script", Run(NewFolder(), "Cms.Install()").Output);
+            Assert.Contains("Unknown Error/CM Script", Run(NewFolder(), "Cms.Install()", "Env.Exit()").Output);
+
+            File.Delete(Path.Combine(dir, "Plugins", "unrar.exe"));
+            Assert.Contains("Checking Data [###] Done \n", Run(dir, "Cms.Install()", "Env.Exit()").Output);
+            Assert.True(File.Exists(Path.Combine(dir, "Plugins", "unrar.exe")));
         }
     }
 }
