@@ -174,7 +174,7 @@ namespace CMScript
                     {
                         InputCall = Sr.ReadLine();
                         Parameter = 0;
-                        Thread.Sleep((int)Convert.ToInt16(InputCall));
+                        Thread.Sleep(Convert.ToInt16(InputCall));
                         Contador++;
                     }
                 }
@@ -197,7 +197,7 @@ namespace CMScript
                 Console.Write("Time of sleep: ");
                 Console.ForegroundColor = ConsoleColor.Green;
                 String Eul = Console.ReadLine();
-                Thread.Sleep((int)Convert.ToInt16(Eul));
+                Thread.Sleep(Convert.ToInt16(Eul));
                 Console.ForegroundColor = ConsoleColor.Gray;
             }
             catch
